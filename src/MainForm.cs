@@ -74,6 +74,11 @@ namespace NetworkOptimizer
         /// Opzione per deselezionare tutte le ottimizzazioni
         /// </summary>
         private ToolStripMenuItem deselezionaTuttoToolStripMenuItem;
+
+        /// <summary>
+        /// Opzione per aprire il visualizzatore dei log
+        /// </summary>
+        private ToolStripMenuItem logToolStripMenuItem;
         
         /// <summary>
         /// Lista delle ottimizzazioni disponibili con checkbox
@@ -130,9 +135,6 @@ namespace NetworkOptimizer
             
             // InitializeUI adds a second StatusStrip next to statusStrip1. Both stay on the form.
             InitializeUI();
-            
-            // Aggiungi handler per il pulsante Salva
-            this.btnSave.Click += new EventHandler(this.btnSave_Click);
 
             // Add restore button
             var btnRipristina = new Button
@@ -481,14 +483,19 @@ namespace NetworkOptimizer
 
         /// <summary>
         /// This backup does not check for elevation first. Any exception it throws is shown and
-        /// recorded in statusLabel, not passed to the caller.
+        /// recorded in statusLabel, not passed to the caller. The report is shown in
+        /// BackupReportForm.
         /// </summary>
         private void salvaConfigurazioneToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
             {
-                RegistryBackup.CreateFullBackup();
+                var report = RegistryBackup.CreateFullBackup();
                 statusLabel.Text = "Backup del registro creato con successo";
+                using (var reportForm = new BackupReportForm(report))
+                {
+                    reportForm.ShowDialog();
+                }
             }
             catch (Exception ex)
             {
@@ -581,6 +588,14 @@ namespace NetworkOptimizer
         }
 
         /// <summary>
+        /// The viewer is not modal, so it keeps following the log while optimizations run.
+        /// </summary>
+        private void logToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            new LogViewerForm().Show();
+        }
+
+        /// <summary>
         /// Verifica se l'applicazione è in esecuzione con privilegi amministrativi.
         /// Necessario per poter modificare le impostazioni di rete di Windows.
         /// </summary>
@@ -634,10 +649,11 @@ namespace NetworkOptimizer
 
 
         /// <summary>
-        /// Messages go only to the console. statusLabel is not updated here.
+        /// Shows the message in statusLabel and also writes it to the console.
         /// </summary>
         private void UpdateStatus(string message)
         {
+            statusLabel.Text = message;
             Console.WriteLine(message); // Per debug
         }
 
@@ -858,13 +874,13 @@ namespace NetworkOptimizer
                     UpdateStatus("Ripristino impostazioni in corso...");
                     
                     // Ripristina il backup più recente
-                    RegistryBackup.RestoreBackup();
+                    var restoreResult = RegistryBackup.RestoreBackup();
                     
                     // Aggiorna la status label al completamento
                     UpdateStatus("Ripristino completato con successo");
                     
-                    // Mostra il messaggio di conferma separatamente
-                    MessageBox.Show("Impostazioni ripristinate correttamente", 
+                    // Mostra il riepilogo del ripristino
+                    MessageBox.Show(restoreResult.Message, 
                         "Ripristino completato", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
@@ -927,6 +943,7 @@ namespace NetworkOptimizer
             this.velocitaToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.selezionaTuttoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deselezionaTuttoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.logToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.checkedListBox1 = new System.Windows.Forms.CheckedListBox();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.btnApplica = new System.Windows.Forms.Button();
@@ -944,7 +961,8 @@ namespace NetworkOptimizer
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.personalizzaToolStripMenuItem,
             this.selezionaTuttoToolStripMenuItem,
-            this.deselezionaTuttoToolStripMenuItem});
+            this.deselezionaTuttoToolStripMenuItem,
+            this.logToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new System.Drawing.Size(776, 24);
@@ -987,6 +1005,13 @@ namespace NetworkOptimizer
             this.deselezionaTuttoToolStripMenuItem.Size = new System.Drawing.Size(110, 20);
             this.deselezionaTuttoToolStripMenuItem.Text = "Deseleziona tutto";
             this.deselezionaTuttoToolStripMenuItem.Click += new System.EventHandler(this.deselezionaTuttoToolStripMenuItem_Click);
+            // 
+            // logToolStripMenuItem
+            // 
+            this.logToolStripMenuItem.Name = "logToolStripMenuItem";
+            this.logToolStripMenuItem.Size = new System.Drawing.Size(90, 20);
+            this.logToolStripMenuItem.Text = "Visualizza log";
+            this.logToolStripMenuItem.Click += new System.EventHandler(this.logToolStripMenuItem_Click);
             // 
             // checkedListBox1
             // 

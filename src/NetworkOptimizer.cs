@@ -25,14 +25,17 @@ namespace NetworkOptimizer
         }
 
         /// <summary>
-        /// Both levels go to standard output with an Italian prefix. Nothing is persisted.
+        /// Both levels go to standard output with an Italian prefix, and are appended to today's
+        /// file in the Logs folder beside the executable, which LogViewerForm shows.
         /// </summary>
         private void LogMessage(string message, bool isError = false)
         {
-            if (isError)
-                Console.WriteLine($"ERRORE: {message}");
-            else
-                Console.WriteLine($"INFO: {message}");
+            string line = isError ? $"ERRORE: {message}" : $"INFO: {message}";
+            Console.WriteLine(line);
+
+            string logPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Logs");
+            Directory.CreateDirectory(logPath);
+            File.AppendAllText(Path.Combine(logPath, $"NetworkOptimizer_{DateTime.Now:yyyy-MM-dd}.log"), line + Environment.NewLine);
         }
         /// <summary>
         /// Returns null in two cases: when the process is not elevated, and when any registry or
@@ -1228,6 +1231,9 @@ namespace NetworkOptimizer
         /// </summary>
         private void ModifyRegistry(string path, string name, object value, OptimizationResult result)
         {
+            // Records the value before it changes, so that RestoreBackup can write it back.
+            RegistryBackup.BackupValue(path, name);
+
             // Se stiamo modificando il flag DisclaimerAccepted, eseguiamo sempre l'operazione reale
             if (path.Contains("NetworkOptimizer") && name.Contains("DisclaimerAccepted"))
             {

@@ -1,4 +1,5 @@
 using System;
+using NetworkOptimizer.Forms;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -14,19 +15,6 @@ namespace NetworkOptimizer.Tests
         readonly MainForm form = Ui.Open();
 
         public void Dispose() => form.Dispose();
-
-        /// <summary>Clicks "Applica Ottimizzazioni" and returns the rows of the result window.</summary>
-        System.Collections.Generic.List<string[]> Apply()
-        {
-            System.Collections.Generic.List<string[]> rows = null;
-            var apply = form.Controls["btnApplica"];
-            Ui.Run(() => Ui.Click(form, "Applica Ottimizzazioni"), result =>
-            {
-                rows = Ui.Rows(result, "listViewResults");
-                Ui.Click(result, "OK");
-            }, () => apply.Enabled);
-            return rows;
-        }
 
         [Fact]
         public void HeadersPresetsAndSelectAllCheckExactlyTheirEntries()
@@ -76,7 +64,7 @@ namespace NetworkOptimizer.Tests
                 "Ottimizzazione TCP Nagle", "Ottimizzazione TCP Acknowledgment", "Ottimizzazione TCP Fast Path", "Ottimizzazione TCP Timestamps",
                 "Ottimizzazione MTU", "Ottimizzazione TCP Window Size", "Ottimizzazione TCP Chimney");
 
-            var rows = Apply();
+            var rows = Ui.Apply(form);
 
             Assert.Equal(12, rows.Count);
             Assert.Equal(new[] { "Ottimizzazione buffer TCP/IP", "Ottimizzazione applicata", "GlobalMax=Non impostato, WindowSize=Non impostato, Tcp1323=Non impostato", "GlobalMax=65535, WindowSize=65535, Tcp1323=1" }, rows[0]);
@@ -85,6 +73,7 @@ namespace NetworkOptimizer.Tests
             Assert.Equal(new[] { "Ottimizzazione TCP Timestamps", "Ottimizzazione non necessaria", "1", "-" }, rows[8]);
             Assert.Equal(new[] { "Ottimizzazione TCP Window Size", "Ottimizzazione non necessaria", "WindowSize=65535, GlobalMax=65535", "-" }, rows[10]);
             Assert.All(rows.Where((r, i) => i != 8 && i != 10), r => Assert.Equal("Ottimizzazione applicata", r[1]));
+            Assert.Equal("Ottimizzazioni completate con successo!", Ui.Status(form));
         }
 
         [Fact]
@@ -92,11 +81,30 @@ namespace NetworkOptimizer.Tests
         {
             Ui.Check(form, Wired.Concat(Wireless).ToArray());
 
-            var rows = Apply();
+            var rows = Ui.Apply(form);
 
             Assert.Equal(Wired.Concat(Wireless), rows.Select(r => r[0]));
             Assert.All(rows.Take(5), r => Assert.Equal(new[] { "Non supportato", "-", "Scheda di rete cablata non trovata o impostazioni non supportate" }, r.Skip(1)));
             Assert.All(rows.Skip(5), r => Assert.Equal(new[] { "Non supportato", "-", "Scheda wireless non trovata o impostazioni non supportate" }, r.Skip(1)));
+        }
+
+        [Fact]
+        public void LogViewerShowsTheOptimizerLinesAndFollowsTheLog()
+        {
+            Ui.Check(form, "Ottimizzazione TCP Nagle");
+            Ui.Apply(form);
+            Assert.Contains("INFO: [SIMULAZIONE] Modificato TcpNoDelay in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 0", Ui.Log());
+
+            var viewer = (LogViewerForm)Assert.Single(Ui.Run(() => Ui.Click(form, "Visualizza log")));
+            var text = viewer.Controls["richTextBoxLogs"];
+            Assert.EndsWith("da Non impostato a 0", text.Text);
+
+            Ui.List(form).SetItemChecked(Ui.List(form).Items.IndexOf("    Ottimizzazione TCP Nagle"), false);
+            Ui.Check(form, "Ottimizzazione MTU");
+            Ui.Apply(form);
+            Ui.Run(() => { }, done: () => text.Text.EndsWith("EnablePMTUBHDetect in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 1"));
+            Assert.EndsWith("EnablePMTUBHDetect in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 1", text.Text);
+            viewer.Close();
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System;
+using Microsoft.Win32;
 using NetworkOptimizer.Managers;
 using NetworkOptimizer.Utils;
 using Xunit;
@@ -18,6 +20,23 @@ namespace NetworkOptimizer.Tests
             Assert.Equal("Nagle disattivato", summary.Changes[0].Description);
             Assert.Equal("Ottimizzazione non necessaria", summary.Changes[1].Description);
             Assert.Equal("MTU standard", summary.Changes[2].Description);
+        }
+
+        [Fact]
+        public void TestRegistryModificationRewritesTcpWindowSizeWithItsOwnValue()
+        {
+            const string Tcpip = @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters";
+            using (var key = Registry.LocalMachine.CreateSubKey(Tcpip))
+                key.SetValue("TcpWindowSize", 65535);
+
+            new global::NetworkOptimizer.NetworkOptimizer().TestRegistryModification();
+
+            using (var key = Registry.LocalMachine.OpenSubKey(Tcpip))
+            {
+                Assert.Equal(65535, key.GetValue("TcpWindowSize"));
+                Assert.Equal(RegistryValueKind.DWord, key.GetValueKind("TcpWindowSize"));
+            }
+            Assert.EndsWith("INFO: Valore originale letto: 65535" + Environment.NewLine + "INFO: Test completato: stesso valore riscritto con successo" + Environment.NewLine, Ui.Log());
         }
 
         [Fact]

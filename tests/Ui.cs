@@ -18,11 +18,15 @@ namespace NetworkOptimizer.Tests
     /// </summary>
     static class Ui
     {
-        /// <summary>Runs action, answering each window it opens, then pumps messages until done.</summary>
+        /// <summary>
+        /// Runs action, answering each window it opens, then pumps messages until done (by default,
+        /// until a window has opened).
+        /// </summary>
         public static List<Form> Run(Action action, Action<Form> answer = null, Func<bool> done = null)
         {
             var before = Application.OpenForms.Cast<Form>().ToList();
             var seen = new List<Form>();
+            done = done ?? (() => seen.Count > 0);
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -39,7 +43,7 @@ namespace NetworkOptimizer.Tests
             {
                 action();
                 var watch = Stopwatch.StartNew();
-                while (done != null && !done() && watch.Elapsed < TimeSpan.FromSeconds(30))
+                while (!done() && watch.Elapsed < TimeSpan.FromSeconds(30))
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
@@ -74,6 +78,22 @@ namespace NetworkOptimizer.Tests
             form.Show();
             return form;
         }
+
+        /// <summary>Clicks "Applica Ottimizzazioni" and returns the rows of the result window.</summary>
+        public static List<string[]> Apply(Form form)
+        {
+            List<string[]> rows = null;
+            var apply = form.Controls["btnApplica"];
+            Run(() => Click(form, "Applica Ottimizzazioni"), result =>
+            {
+                rows = Rows(result, "listViewResults");
+                Click(result, "OK");
+            }, () => apply.Enabled);
+            return rows;
+        }
+
+        /// <summary>Today's log, which the optimizer writes beside the executable.</summary>
+        public static string Log() => File.ReadAllText(Path.Combine(Application.StartupPath, "Logs", $"NetworkOptimizer_{DateTime.Now:yyyy-MM-dd}.log"));
 
         public static CheckedListBox List(Form form) => (CheckedListBox)form.Controls["checkedListBox1"];
 

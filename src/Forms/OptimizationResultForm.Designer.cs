@@ -44,6 +44,7 @@ namespace NetworkOptimizer.Forms
             this.buttonOK.TabIndex = 1;
             this.buttonOK.Text = "OK";
             this.buttonOK.UseVisualStyleBackColor = true;
+            this.buttonOK.Click += new System.EventHandler(this.btnOK_Click);
 
             // 
             // OptimizationResultForm
@@ -55,6 +56,7 @@ namespace NetworkOptimizer.Forms
             this.Controls.Add(this.listViewResults);
             this.Name = "OptimizationResultForm";
             this.Text = "Risultati Ottimizzazione";
+            this.Load += new System.EventHandler(this.OptimizationResultForm_Load);
             this.ResumeLayout(false);
         }
     }
