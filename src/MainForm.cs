@@ -76,6 +76,11 @@ namespace NetworkOptimizer
         private ToolStripMenuItem deselezionaTuttoToolStripMenuItem;
 
         /// <summary>
+        /// Opzione per importare un file di registro salvato
+        /// </summary>
+        private ToolStripMenuItem caricaConfigurazioneToolStripMenuItem;
+
+        /// <summary>
         /// Opzione per aprire il visualizzatore dei log
         /// </summary>
         private ToolStripMenuItem logToolStripMenuItem;
@@ -119,6 +124,11 @@ namespace NetworkOptimizer
         /// Pulsante per salvare le impostazioni correnti
         /// </summary>
         private System.Windows.Forms.Button btnSave;
+
+        /// <summary>
+        /// Pulsante per esportare le chiavi di rete in un file di registro
+        /// </summary>
+        private System.Windows.Forms.Button btnBackup;
 
         /// <summary>
         /// Costruttore principale della classe MainForm.
@@ -509,8 +519,6 @@ namespace NetworkOptimizer
         {
             try
             {
-                // The handler is not wired in InitializeComponent and must be attached elsewhere
-                // to run.
                 using (var openDialog = new OpenFileDialog())
                 {
                     openDialog.Filter = "File di registro (*.reg)|*.reg";
@@ -679,9 +687,6 @@ namespace NetworkOptimizer
             }
         }
 
-        /// <summary>
-        /// The handler is not wired in InitializeComponent and must be attached elsewhere to run.
-        /// </summary>
         private void btnBackup_Click(object sender, EventArgs e)
         {
             try
@@ -943,6 +948,7 @@ namespace NetworkOptimizer
             this.velocitaToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.selezionaTuttoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deselezionaTuttoToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.caricaConfigurazioneToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.logToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.checkedListBox1 = new System.Windows.Forms.CheckedListBox();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
@@ -952,6 +958,7 @@ namespace NetworkOptimizer
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.statusLabel = new System.Windows.Forms.ToolStripStatusLabel();
             this.btnSave = new System.Windows.Forms.Button();
+            this.btnBackup = new System.Windows.Forms.Button();
             this.menuStrip1.SuspendLayout();
             this.statusStrip1.SuspendLayout();
             this.SuspendLayout();
@@ -962,6 +969,7 @@ namespace NetworkOptimizer
             this.personalizzaToolStripMenuItem,
             this.selezionaTuttoToolStripMenuItem,
             this.deselezionaTuttoToolStripMenuItem,
+            this.caricaConfigurazioneToolStripMenuItem,
             this.logToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
@@ -1005,6 +1013,13 @@ namespace NetworkOptimizer
             this.deselezionaTuttoToolStripMenuItem.Size = new System.Drawing.Size(110, 20);
             this.deselezionaTuttoToolStripMenuItem.Text = "Deseleziona tutto";
             this.deselezionaTuttoToolStripMenuItem.Click += new System.EventHandler(this.deselezionaTuttoToolStripMenuItem_Click);
+            // 
+            // caricaConfigurazioneToolStripMenuItem
+            // 
+            this.caricaConfigurazioneToolStripMenuItem.Name = "caricaConfigurazioneToolStripMenuItem";
+            this.caricaConfigurazioneToolStripMenuItem.Size = new System.Drawing.Size(135, 20);
+            this.caricaConfigurazioneToolStripMenuItem.Text = "Carica configurazione";
+            this.caricaConfigurazioneToolStripMenuItem.Click += new System.EventHandler(this.caricaConfigurazioneToolStripMenuItem_Click);
             // 
             // logToolStripMenuItem
             // 
@@ -1076,11 +1091,22 @@ namespace NetworkOptimizer
             this.btnSave.UseVisualStyleBackColor = true;
             this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
             // 
+            // btnBackup
+            // 
+            this.btnBackup.Location = new System.Drawing.Point(12, 404);
+            this.btnBackup.Name = "btnBackup";
+            this.btnBackup.Size = new System.Drawing.Size(170, 23);
+            this.btnBackup.TabIndex = 10;
+            this.btnBackup.Text = "Backup";
+            this.btnBackup.UseVisualStyleBackColor = true;
+            this.btnBackup.Click += new System.EventHandler(this.btnBackup_Click);
+            // 
             // MainForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(776, 561);
+            this.Controls.Add(this.btnBackup);
             this.Controls.Add(this.btnSave);
             this.Controls.Add(this.btnApplica);
             this.Controls.Add(this.btnSalva);

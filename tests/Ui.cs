@@ -18,6 +18,13 @@ namespace NetworkOptimizer.Tests
     /// </summary>
     static class Ui
     {
+        static Ui()
+        {
+            // The reg.exe stand-in is copied beside the tests; the program finds it on PATH.
+            var here = Path.GetDirectoryName(typeof(Ui).Assembly.Location);
+            Environment.SetEnvironmentVariable("PATH", here + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        }
+
         /// <summary>
         /// Runs action, answering each window it opens, then pumps messages until done (by default,
         /// until a window has opened).
