@@ -369,13 +369,23 @@ namespace NetworkOptimizer
                     return;
                 }
                 
+                // Crea un backup del registro prima di applicare le ottimizzazioni
+                UpdateStatus("Creazione backup del registro...");
+                // The backup is taken before any change is written, so it keeps the original
+                // values. An exception here skips the run and goes to the catch block.
+                RegistryBackup.CreateFullBackup();
+
                 // Prepara la UI per il progresso
                 UpdateStatus("Avvio applicazione ottimizzazioni...");
                 progressBar1.Value = 0;
-                // CheckedItems counts checked section headers too. Value is increased once for
-                // every checked item, headers included, so it ends exactly at Maximum. With
-                // nothing checked, Maximum is 0 and the loop does not run.
-                progressBar1.Maximum = checkedListBox1.CheckedItems.Count;
+                // The checked entries are copied first, so checking or clearing an entry during
+                // the pauses below changes neither the run nor the progress bar's range. The copy
+                // counts checked section headers too. Value is increased once for every copied
+                // item, headers included, so it ends exactly at Maximum. With nothing checked,
+                // Maximum is 0 and the loop does not run.
+                var checkedItems = new object[checkedListBox1.CheckedItems.Count];
+                checkedListBox1.CheckedItems.CopyTo(checkedItems, 0);
+                progressBar1.Maximum = checkedItems.Length;
                 progressBar1.Visible = true;
                 // Disabling the button stops a second click from starting another run while the
                 // awaits below let the message loop process input.
@@ -386,7 +396,7 @@ namespace NetworkOptimizer
                 var allResults = new List<OptimizationResult>();
                 
                 // Applica le ottimizzazioni selezionate
-                foreach (var item in checkedListBox1.CheckedItems)
+                foreach (var item in checkedItems)
                 {
                     // The text must match a case label exactly, including the leading four spaces.
                     // Any other text, such as a header, leaves result null.
@@ -449,13 +459,6 @@ namespace NetworkOptimizer
                     await Task.Delay(100);
                 }
 
-                // Crea un backup del registro una volta completate tutte le ottimizzazioni
-                UpdateStatus("Creazione backup del registro...");
-                // The backup is taken after all the changes are written, so it captures the
-                // optimised values. An exception here skips the summary and goes to the catch
-                // block.
-                RegistryBackup.CreateFullBackup();
-
                 // Mostra i risultati
                 UpdateStatus("Ottimizzazioni completate con successo!");
                 // ShowDialog is modal. The finally block runs only after the summary is closed.
@@ -501,7 +504,7 @@ namespace NetworkOptimizer
             try
             {
                 var report = RegistryBackup.CreateFullBackup();
-                statusLabel.Text = "Backup del registro creato con successo";
+                statusLabel.Text = report.Success ? "Backup del registro creato con successo" : "Errore durante il backup del registro";
                 using (var reportForm = new BackupReportForm(report))
                 {
                     reportForm.ShowDialog();
@@ -675,9 +678,9 @@ namespace NetworkOptimizer
             {
                 // Richiama il metodo di backup esistente
                 this.salvaConfigurazioneToolStripMenuItem_Click(sender, e);
-                // This line overwrites whatever text the backup handler has just put in
-                // statusLabel.
-                statusLabel.Text = "Configurazione salvata con successo";
+                // Only a successful backup's text is replaced; the handler's error text stays.
+                if (statusLabel.Text == "Backup del registro creato con successo")
+                    statusLabel.Text = "Configurazione salvata con successo";
             }
             catch (Exception ex)
             {
@@ -724,10 +727,12 @@ namespace NetworkOptimizer
 
                         foreach (var key in keysToExport)
                         {
-                            // GetTempFileName creates an empty file. Adding ".reg" gives a second,
-                            // separate path, which reg.exe then writes to. /y overwrites without
-                            // asking.
-                            var tempFile = Path.GetTempFileName() + ".reg";
+                            // GetTempFileName creates an empty file, which is deleted at once; its
+                            // name with ".reg" added is the path reg.exe writes to. /y overwrites
+                            // without asking.
+                            var tempName = Path.GetTempFileName();
+                            File.Delete(tempName);
+                            var tempFile = tempName + ".reg";
                             using (Process regProcess = new Process())
                             {
                                 regProcess.StartInfo.FileName = "reg.exe";

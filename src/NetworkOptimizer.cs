@@ -44,10 +44,12 @@ namespace NetworkOptimizer
         /// </summary>
         private RegistryKey GetRegistryKeyWithFullControl(string keyPath, bool writable = true)
         {
+            RegistryKey key = null;
+            WindowsIdentity identity = null;
             try
             {
                 // Verifica i permessi di amministratore
-                var identity = WindowsIdentity.GetCurrent();
+                identity = WindowsIdentity.GetCurrent();
                 var principal = new WindowsPrincipal(identity);
                 // The elevation check runs on every call, including once per adapter subkey inside
                 // the loops. A non-elevated process therefore gets null for the class key and
@@ -59,7 +61,11 @@ namespace NetworkOptimizer
                 }
 
                 var localMachine = Registry.LocalMachine;
-                var key = localMachine.OpenSubKey(keyPath, writable);
+                // A writable open asks for full control, because SetAccessControl below needs the
+                // right to change the key's permissions, which a plain writable handle lacks.
+                key = writable
+                    ? localMachine.OpenSubKey(keyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl)
+                    : localMachine.OpenSubKey(keyPath, false);
                 
                 // A missing key is created only when write access was requested. A read-only
                 // request for a missing path returns null.
@@ -71,8 +77,7 @@ namespace NetworkOptimizer
 
                 // The access rule for the current identity is added and saved every time a
                 // writable key is opened. Any failure here (for example SetAccessControl being
-                // denied) falls into the catch and turns the whole open into null, even though the
-                // key itself was opened.
+                // denied) falls into the catch, which disposes the opened key and returns null.
                 if (key != null && writable)
                 {
                     // Assicuriamoci che l'utente abbia il controllo completo
@@ -92,8 +97,13 @@ namespace NetworkOptimizer
             }
             catch (Exception ex)
             {
+                key?.Dispose();
                 LogMessage($"Errore nell'accesso al registro: {ex.Message}", true);
                 return null;
+            }
+            finally
+            {
+                identity?.Dispose();
             }
         }
 
@@ -267,7 +277,8 @@ namespace NetworkOptimizer
             try
             {
                 var tcpResult = new OptimizationResult { OptimizationName = "TcpNoDelay" };
-                ModifyRegistry(TCP_PARAMETERS_PATH, "TcpNoDelay", 0, tcpResult);
+                // 1 disattiva l'algoritmo di Nagle
+                ModifyRegistry(TCP_PARAMETERS_PATH, "TcpNoDelay", 1, tcpResult);
 
                 result.Success = tcpResult.Success;
                 result.OriginalValue = tcpResult.OriginalValue;
@@ -422,7 +433,7 @@ namespace NetworkOptimizer
                                 // counts as modified if either write succeeds, which is why the
                                 // check below uses || rather than &&.
                                 ModifyRegistry(adapterPath, "LSOv1IPv4", 1, ipv4Result); // Enable
-                                ModifyRegistry(adapterPath, "LSOv2IPv4", 1, ipv6Result); // Enable
+                                ModifyRegistry(adapterPath, "LSOv2IPv6", 1, ipv6Result); // Enable
 
                                 // A partial success still appends both original and new slots. A
                                 // failed slot appears with whatever the sub-result held, which is

@@ -10,6 +10,7 @@ namespace NetworkOptimizer.Tests
     public class BackupTests : IDisposable
     {
         const string Tcpip = @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters";
+        const string Adapter = @"SYSTEM\CurrentControlSet\Control\Class\{4D36E972-E325-11CE-BFC1-08002BE10318}\0001";
         static readonly string Backups = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "NetworkOptimizerBackups");
 
         readonly MainForm form = Ui.Open();
@@ -54,6 +55,7 @@ namespace NetworkOptimizer.Tests
                 Directory.Delete(Backups, true);
             Set(Tcpip, "DefaultTTL", 64);
             Set(@"SYSTEM\CurrentControlSet\Services\Dnscache\Parameters", "MaxCacheTtl", 86400);
+            Set(Adapter, "*SpeedDuplex", 6);
 
             System.Collections.Generic.List<string[]> rows = null;
             Ui.Run(() => Ui.Click(form, "Salva Impostazioni"), report => rows = Ui.Rows(report, "listView1"));
@@ -63,10 +65,15 @@ namespace NetworkOptimizer.Tests
             Assert.Contains(new[] { Tcpip + "\\DefaultTTL", "dword:00000040", "✓ Backup completato" }, rows);
             Assert.Contains(new[] { @"SYSTEM\CurrentControlSet\Services\Dnscache\Parameters\MaxCacheTtl", "dword:00015180", "✓ Backup completato" }, rows);
             Assert.Contains(new[] { Tcpip + "\\MaxUserPort", "N/A", "✗ Errore: Valore non trovato nel registro" }, rows);
+            Assert.Contains(new[] { Adapter + "\\*SpeedDuplex", "dword:00000006", "✓ Backup completato" }, rows);
             var lines = File.ReadAllLines(file, Encoding.Unicode);
             Assert.Equal("Windows Registry Editor Version 5.00", lines[0]);
             Assert.Contains("\"DefaultTTL\"=dword:00000040", lines);
             Assert.Equal("Configurazione salvata con successo", Ui.Status(form));
+
+            // With no report the form says so and closes as soon as it is shown.
+            var shown = Ui.Run(() => { using (var report = new Forms.BackupReportForm(null)) report.ShowDialog(); });
+            Assert.Equal(new[] { "Report non valido" }, Ui.Messages(shown));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using NetworkOptimizer.Forms;
 using System.Linq;
 using System.Reflection;
@@ -93,11 +94,11 @@ namespace NetworkOptimizer.Tests
         {
             Ui.Check(form, "Ottimizzazione TCP Nagle");
             Ui.Apply(form);
-            Assert.Contains("INFO: [SIMULAZIONE] Modificato TcpNoDelay in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 0", Ui.Log());
+            Assert.Contains("INFO: [SIMULAZIONE] Modificato TcpNoDelay in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 1", Ui.Log());
 
             var viewer = (LogViewerForm)Assert.Single(Ui.Run(() => Ui.Click(form, "Visualizza log")));
             var text = viewer.Controls["richTextBoxLogs"];
-            Assert.EndsWith("da Non impostato a 0", text.Text);
+            Assert.EndsWith("da Non impostato a 1", text.Text);
 
             Ui.List(form).SetItemChecked(Ui.List(form).Items.IndexOf("    Ottimizzazione TCP Nagle"), false);
             Ui.Check(form, "Ottimizzazione MTU");
@@ -105,6 +106,11 @@ namespace NetworkOptimizer.Tests
             Ui.Run(() => { }, done: () => text.Text.EndsWith("EnablePMTUBHDetect in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 1"));
             Assert.EndsWith("EnablePMTUBHDetect in SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters da Non impostato a 1", text.Text);
             viewer.Close();
+
+            // A change event already running when the viewer closed is dropped, not thrown.
+            var changed = typeof(LogViewerForm).GetMethod("FileWatcher_Changed", BindingFlags.NonPublic | BindingFlags.Instance);
+            var log = Path.Combine(Application.StartupPath, "Logs", $"NetworkOptimizer_{DateTime.Now:yyyy-MM-dd}.log");
+            changed.Invoke(viewer, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(log), Path.GetFileName(log)) });
         }
 
         [Fact]

@@ -53,15 +53,15 @@ namespace NetworkOptimizer.Forms
         }
 
         /// <summary>
-        /// A null report shows an error and closes the form from its constructor, before it is ever
-        /// shown.
+        /// A null report shows an error from the constructor; the form then closes itself as soon as
+        /// it is shown, so the caller's ShowDialog returns cleanly.
         /// </summary>
         private void SetupForm(BackupReport report)
         {
             if (report == null)
             {
                 MessageBox.Show("Report non valido", "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.Close();
+                this.Load += (s, e) => this.Close();
                 return;
             }
 

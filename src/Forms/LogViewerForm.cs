@@ -84,26 +84,34 @@ namespace NetworkOptimizer.Forms
         {
             // The watcher raises events on a pool thread, so the reload is marshalled to the UI
             // thread with Invoke; only today's file is shown, other .log files in the folder are
-            // ignored.
+            // ignored. An event already running when the form closes finds no window to invoke
+            // on, and is dropped.
             if (e.FullPath == currentLogFile)
             {
-                Invoke(new MethodInvoker(delegate
+                try
                 {
-                    try
+                    Invoke(new MethodInvoker(delegate
                     {
-                        // Attendi che il file sia accessibile
-                        System.Threading.Thread.Sleep(100);
-                        
-                        string[] lines = File.ReadAllLines(currentLogFile);
-                        richTextBoxLogs.Lines = lines;
-                        richTextBoxLogs.SelectionStart = richTextBoxLogs.Text.Length;
-                        richTextBoxLogs.ScrollToCaret();
-                    }
-                    catch (IOException)
-                    {
-                        // Ignora errori di accesso al file durante la scrittura
-                    }
-                }));
+                        try
+                        {
+                            // Attendi che il file sia accessibile
+                            System.Threading.Thread.Sleep(100);
+                            
+                            string[] lines = File.ReadAllLines(currentLogFile);
+                            richTextBoxLogs.Lines = lines;
+                            richTextBoxLogs.SelectionStart = richTextBoxLogs.Text.Length;
+                            richTextBoxLogs.ScrollToCaret();
+                        }
+                        catch (IOException)
+                        {
+                            // Ignora errori di accesso al file durante la scrittura
+                        }
+                    }));
+                }
+                catch (Exception ex) when (ex is ObjectDisposedException || ex is InvalidOperationException)
+                {
+                    // Il form è stato chiuso mentre l'evento era già in corso
+                }
             }
         }
 

@@ -6,9 +6,9 @@ namespace NetworkOptimizer.Managers
     public class SystemRestoreManager
     {
         /// <summary>
-        /// Asks WMI SystemRestore for a restore point. The WMI result is ignored, so true only
-        /// means no exception was thrown. Errors go to the console, which a Windows Forms app may
-        /// not show.
+        /// Asks WMI SystemRestore for a restore point. True means CreateRestorePoint returned 0, the
+        /// status of a created point. Errors go to the console, which a Windows Forms app may not
+        /// show.
         /// </summary>
         public static bool CreateRestorePoint(string description)
         {
@@ -25,7 +25,7 @@ namespace NetworkOptimizer.Managers
 
                 ManagementBaseObject result = restorePoint.InvokeMethod("CreateRestorePoint", inParams, null);
 
-                return true;
+                return Convert.ToUInt32(result["ReturnValue"]) == 0;
             }
             catch (Exception ex)
             {

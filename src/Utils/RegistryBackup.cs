@@ -26,10 +26,18 @@ namespace NetworkOptimizer.Utils
 
         /// <summary>
         /// Shared static state keyed by key path, then value name. A later BackupValue of the same
-        /// pair overwrites the earlier one. RestoreBackup empties it. Access is not synchronized.
+        /// pair overwrites the earlier one. RestoreBackup empties it once every value is written back.
+        /// Access is not synchronized.
         /// </summary>
         private static Dictionary<string, Dictionary<string, object>> backupValues = 
             new Dictionary<string, Dictionary<string, object>>();
+
+        /// <summary>
+        /// The kind of each recorded value, keyed by "path\name", so RestoreBackup writes it back
+        /// as the same kind.
+        /// </summary>
+        private static Dictionary<string, RegistryValueKind> backupKinds =
+            new Dictionary<string, RegistryValueKind>();
 
         // Metodo helper per formattare correttamente i valori del registro
         private static string FormatRegistryValue(object value, RegistryValueKind valueKind)
@@ -39,9 +47,8 @@ namespace NetworkOptimizer.Utils
             switch (valueKind)
             {
                 case RegistryValueKind.String:
-                    // Quotes and backslashes inside the string are not escaped, so such a value
-                    // yields a line regedit reads differently.
-                    return $"\"{value}\"";
+                    // Backslashes and quotes inside the string are escaped, as regedit reads them.
+                    return $"\"{value.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"")}\"";
                     
                 case RegistryValueKind.DWord:
                     // Casting through int prints the raw 32 bits, so a DWORD of 4294967295 comes
@@ -56,12 +63,11 @@ namespace NetworkOptimizer.Utils
                     return "hex:" + BitConverter.ToString((byte[])value).Replace("-", ",");
                     
                 case RegistryValueKind.MultiString:
-                    // Each string is UTF-16LE bytes joined by commas. No 00,00 separators or final
-                    // terminator are added between strings, so the strings run together in the
-                    // output.
+                    // UTF-16LE bytes joined by commas; each string ends with a 00,00 separator and
+                    // the list with one more, as REG_MULTI_SZ stores them.
                     string[] strings = (string[])value;
-                    return "hex(7):" + string.Join(",", strings.Select(s => 
-                        BitConverter.ToString(Encoding.Unicode.GetBytes(s)).Replace("-", ",")));
+                    return "hex(7):" + BitConverter.ToString(Encoding.Unicode.GetBytes(
+                        string.Concat(strings.Select(s => s + "\0")) + "\0")).Replace("-", ",");
                     
                 default:
                     throw new NotSupportedException($"Tipo di valore del registro non supportato: {valueKind}");
@@ -81,7 +87,8 @@ namespace NetworkOptimizer.Utils
                 {
                     if (key != null)
                     {
-                        var value = key.GetValue(valueName);
+                        // Expandable strings are kept unexpanded, as they are stored.
+                        var value = key.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                         if (value != null)
                         {
                             // The inner dictionary for a path is created on first use only.
@@ -89,6 +96,7 @@ namespace NetworkOptimizer.Utils
                                 backupValues[path] = new Dictionary<string, object>();
 
                             backupValues[path][valueName] = value;
+                            backupKinds[$"{path}\\{valueName}"] = key.GetValueKind(valueName);
                         }
                     }
                 }
@@ -109,8 +117,8 @@ namespace NetworkOptimizer.Utils
 
         /// <summary>
         /// Writes every recorded value back to HKLM and builds a user-facing summary. The recorded
-        /// set is always cleared afterwards, even on failure, so a second call finds nothing to
-        /// restore.
+        /// set is cleared afterwards unless a value failed, so a second call after a full restore
+        /// finds nothing to restore.
         /// </summary>
         public static RestoreResult RestoreBackup()
         {
@@ -147,10 +155,8 @@ namespace NetworkOptimizer.Utils
                                     // Ottieni il valore attuale prima di ripristinare
                                     string currentValue = key.GetValue(valueEntry.Key)?.ToString() ?? "non impostato";
                                     
-                                    // Ripristina il valore originale
-                                    key.SetValue(valueEntry.Key, valueEntry.Value);
-                                    // SetValue without a kind infers it from the .NET type, so a
-                                    // stored int goes back as DWORD and a string[] as MULTI_SZ.
+                                    // Ripristina il valore originale, con il tipo che aveva
+                                    key.SetValue(valueEntry.Key, valueEntry.Value, backupKinds[$"{pathEntry.Key}\\{valueEntry.Key}"]);
                                     hasAnyRestore = true;
                                     successfulRestores.Add($"{pathEntry.Key}\\{valueEntry.Key}");
                                     
@@ -172,22 +178,22 @@ namespace NetworkOptimizer.Utils
                 }
 
                 string message;
-                // Failures alone, with nothing restored, give a message that omits the failed
-                // list; that list shows only beside at least one success.
+                // The failed list follows the restored changes, or stands alone when nothing was
+                // restored.
                 if (hasAnyRestore)
                 {
                     message = "Ripristino completato.\n\n";
                     message += "Dettaglio modifiche ripristinate:\n" + string.Join("\n\n", detailedChanges);
-                    
-                    if (failedRestores.Count > 0)
-                    {
-                        message += "\n\nImpossibile ripristinare i seguenti valori:\n" + 
-                                 string.Join("\n", failedRestores);
-                    }
                 }
                 else
                 {
                     message = "Nessun valore ripristinato.";
+                }
+
+                if (failedRestores.Count > 0)
+                {
+                    message += "\n\nImpossibile ripristinare i seguenti valori:\n" + 
+                             string.Join("\n", failedRestores);
                 }
 
                 // Success requires zero failures, so a partial restore gives WasRestored true with
@@ -211,7 +217,9 @@ namespace NetworkOptimizer.Utils
             }
             finally
             {
-                backupValues.Clear();
+                // A value that could not be written back stays recorded for the next attempt.
+                if (failedRestores.Count == 0)
+                    backupValues.Clear();
             }
         }
 
@@ -260,16 +268,21 @@ namespace NetworkOptimizer.Utils
                         new[] { "MaxCacheTtl", "MaxNegativeCacheTtl" } },
                     
                     { "SOFTWARE\\Policies\\Microsoft\\Windows\\Psched",
-                        new[] { "NonBestEffortLimit" } },
-                    
-                    { "SYSTEM\\CurrentControlSet\\Control\\Class\\{4D36E972-E325-11CE-BFC1-08002BE10318}",
-                        new[] { "*SpeedDuplex", "*FlowControl", "*LsoV2IPv4", "*LsoV2IPv6", "*RSS" } }
+                        new[] { "NonBestEffortLimit" } }
                 };
+                string adapterClassPath = "SYSTEM\\CurrentControlSet\\Control\\Class\\{4D36E972-E325-11CE-BFC1-08002BE10318}";
 
                 // The 64-bit view is forced so a 32-bit build reads the real values instead of the
                 // redirected ones.
                 using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                 {
+                    // Le impostazioni delle schede stanno nelle sottochiavi numerate (0000, 0001, ...)
+                    using (var classKey = baseKey.OpenSubKey(adapterClassPath))
+                    {
+                        foreach (string subkeyName in classKey?.GetSubKeyNames().Where(name => name.All(char.IsDigit)) ?? new string[0])
+                            criticalKeys.Add($"{adapterClassPath}\\{subkeyName}", new[] { "*SpeedDuplex", "*FlowControl", "*LsoV2IPv4", "*LsoV2IPv6", "*RSS" });
+                    }
+
                     foreach (var path in criticalKeys)
                     {
                         using (var key = baseKey.OpenSubKey(path.Key))

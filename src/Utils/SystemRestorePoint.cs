@@ -10,7 +10,8 @@ namespace NetworkOptimizer.Utils
     {
         /// <summary>
         /// Makes sure VSS is running, then asks WMI SystemRestore to create a point. Returns false
-        /// on any failure, including VSS not reaching Running within 30 seconds.
+        /// on any failure, including VSS not reaching Running within 30 seconds and a nonzero
+        /// status from CreateRestorePoint.
         /// </summary>
         public static bool Create(string description)
         {
@@ -42,7 +43,12 @@ namespace NetworkOptimizer.Utils
                     inParams["RestorePointType"] = 12; // MODIFY_SETTINGS
                     inParams["EventType"] = 100; // BEGIN_SYSTEM_CHANGE
                     
-                    srClass.InvokeMethod("CreateRestorePoint", inParams, null);
+                    using (var outParams = srClass.InvokeMethod("CreateRestorePoint", inParams, null))
+                    {
+                        // ReturnValue is the status code: anything but 0 means no point was created.
+                        if (Convert.ToUInt32(outParams["ReturnValue"]) != 0)
+                            return false;
+                    }
                 }
 
                 return true;

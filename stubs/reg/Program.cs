@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
 static class Reg
@@ -66,7 +67,8 @@ static class Reg
     {
         if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\""))
         {
-            value = text.Substring(1, text.Length - 2);
+            // \\ and \" stand for a backslash and a quote.
+            value = Regex.Replace(text.Substring(1, text.Length - 2), @"\\(.)", "$1");
             return RegistryValueKind.String;
         }
         if (text.StartsWith("dword:"))
@@ -130,7 +132,7 @@ static class Reg
     {
         switch (kind)
         {
-            case RegistryValueKind.String: return $"\"{value}\"";
+            case RegistryValueKind.String: return $"\"{value.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"")}\"";
             case RegistryValueKind.DWord: return $"dword:{(int)value:X8}";
             case RegistryValueKind.QWord: return $"qword:{(long)value:X16}";
             case RegistryValueKind.Binary: return "hex:" + BitConverter.ToString((byte[])value).Replace("-", ",");
