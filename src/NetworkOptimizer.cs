@@ -791,15 +791,15 @@ namespace NetworkOptimizer
                                 {
                                     // One value per adapter, so the adapter counts only if this
                                     // single write succeeded.
-                                    var result2 = new OptimizationResult { OptimizationName = $"RoamingAggressiveness - {driverDesc}" };
+                                    var roamingResult = new OptimizationResult { OptimizationName = $"RoamingAggressiveness - {driverDesc}" };
                                     
                                     // 3 = Medium (bilanciato tra stabilità e velocità di roaming)
-                                    ModifyRegistry(adapterPath, "RoamingAggressiveness", 3, result2);
+                                    ModifyRegistry(adapterPath, "RoamingAggressiveness", 3, roamingResult);
 
-                                    if (result2.Success)
+                                    if (roamingResult.Success)
                                     {
-                                        originalValues.AppendLine($"{driverDesc}: {result2.OriginalValue}");
-                                        newValues.AppendLine($"{driverDesc}: {result2.NewValue}");
+                                        originalValues.AppendLine($"{driverDesc}: {roamingResult.OriginalValue}");
+                                        newValues.AppendLine($"{driverDesc}: {roamingResult.NewValue}");
                                         roamingModified = true;
                                     }
                                 }
