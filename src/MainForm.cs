@@ -103,7 +103,7 @@ namespace NetworkOptimizer
         /// <summary>
         /// Pulsante per uscire dall'applicazione
         /// </summary>
-        private Button btnSalva;
+        private Button btnEsci;
         
         /// <summary>
         /// Tooltip per fornire informazioni aggiuntive sugli elementi dell'interfaccia
@@ -277,7 +277,7 @@ namespace NetworkOptimizer
             var statusStrip = new StatusStrip();
             // Spring makes this label take up the free width, which pushes the link label to the
             // right edge.
-            var linkLabel = new ToolStripStatusLabel
+            var creditLabel = new ToolStripStatusLabel
             {
                 Text = "Network Optimizer 1.3 a cura di Evrerel Zenvalin ",
                 IsLink = false,
@@ -304,7 +304,7 @@ namespace NetworkOptimizer
                 }
             };
             // The credit label is added before the link, so it sits on the left.
-            statusStrip.Items.Add(linkLabel);
+            statusStrip.Items.Add(creditLabel);
             statusStrip.Items.Add(websiteLink);
             this.Controls.Add(statusStrip);
         }
@@ -483,7 +483,7 @@ namespace NetworkOptimizer
         }
 
         /// <summary>
-        /// The button named btnSalva is wired to this handler, and its text is "Esci".
+        /// Wired to btnEsci, the button whose text is "Esci".
         /// </summary>
         private void btnEsci_Click(object sender, EventArgs e)
         {
@@ -958,7 +958,7 @@ namespace NetworkOptimizer
             this.checkedListBox1 = new System.Windows.Forms.CheckedListBox();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.btnApplica = new System.Windows.Forms.Button();
-            this.btnSalva = new System.Windows.Forms.Button();
+            this.btnEsci = new System.Windows.Forms.Button();
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.statusLabel = new System.Windows.Forms.ToolStripStatusLabel();
@@ -1060,15 +1060,15 @@ namespace NetworkOptimizer
             this.btnApplica.UseVisualStyleBackColor = true;
             this.btnApplica.Click += new System.EventHandler(this.btnApplica_Click_1);
             // 
-            // btnSalva
+            // btnEsci
             // 
-            this.btnSalva.Location = new System.Drawing.Point(594, 466);
-            this.btnSalva.Name = "btnSalva";
-            this.btnSalva.Size = new System.Drawing.Size(170, 23);
-            this.btnSalva.TabIndex = 6;
-            this.btnSalva.Text = "Esci";
-            this.btnSalva.UseVisualStyleBackColor = true;
-            this.btnSalva.Click += new System.EventHandler(this.btnEsci_Click);
+            this.btnEsci.Location = new System.Drawing.Point(594, 466);
+            this.btnEsci.Name = "btnEsci";
+            this.btnEsci.Size = new System.Drawing.Size(170, 23);
+            this.btnEsci.TabIndex = 6;
+            this.btnEsci.Text = "Esci";
+            this.btnEsci.UseVisualStyleBackColor = true;
+            this.btnEsci.Click += new System.EventHandler(this.btnEsci_Click);
             // 
             // statusStrip1
             // 
@@ -1114,7 +1114,7 @@ namespace NetworkOptimizer
             this.Controls.Add(this.btnBackup);
             this.Controls.Add(this.btnSave);
             this.Controls.Add(this.btnApplica);
-            this.Controls.Add(this.btnSalva);
+            this.Controls.Add(this.btnEsci);
             this.Controls.Add(this.progressBar1);
             this.Controls.Add(this.checkedListBox1);
             this.Controls.Add(this.menuStrip1);
